@@ -1,3 +1,5 @@
+using DraveZa.NavBar;
+
 namespace DraveZa.NavMenu 
 {
 	/// <summary>

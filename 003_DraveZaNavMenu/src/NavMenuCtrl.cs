@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Xml;
 using System.Drawing;
 using System.Drawing.Imaging;
+using DraveZa.NavBar;
 
 
 namespace DraveZa.NavMenu 

@@ -1,0 +1,50 @@
+// Stand-in for the .NET Framework's InstallUtil host, which Mono's installutil.exe does not replace:
+// it passes no /Key=Value parameters and sets no Context. Use: InstallUtil /Key=Value ... ASSEMBLY
+// It creates each Installer marked [RunInstaller(true)] in ASSEMBLY, sets its Context from the
+// parameters (the leading / or - taken off each key, which Mono's InstallContext would keep), and
+// calls Install and then Commit with one state dictionary.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.Reflection;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        try
+        {
+            List<string> parameters = new List<string>();
+            string sAssembly = null;
+            foreach (string arg in args)
+            {
+                if (arg.StartsWith("/") || arg.StartsWith("-"))
+                    parameters.Add(arg.Substring(1));
+                else
+                    sAssembly = arg;
+            }
+
+            foreach (Type type in Assembly.LoadFrom(sAssembly).GetTypes())
+            {
+                RunInstallerAttribute attr = (RunInstallerAttribute) Attribute.GetCustomAttribute(type, typeof(RunInstallerAttribute));
+                if (attr == null || !attr.RunInstaller || !typeof(Installer).IsAssignableFrom(type))
+                    continue;
+
+                Installer installer = (Installer) Activator.CreateInstance(type);
+                installer.Context = new InstallContext(null, parameters.ToArray());
+                IDictionary state = new Hashtable();
+                installer.Install(state);
+                installer.Commit(state);
+                Console.WriteLine(type.FullName + ": installed.");
+            }
+            return 0;
+        }
+        catch (Exception exc)
+        {
+            Console.Error.WriteLine(exc);
+            return 1;
+        }
+    }
+}
