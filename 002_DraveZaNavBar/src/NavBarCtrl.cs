@@ -406,11 +406,7 @@ public class NavBarCtrl : WebControl, IPostBackEventHandler
 
 		styles.Append("div." + ClientID + " {");     
 		styles.Append("font-family:");
-		// Every font name is followed by a comma, including the last one.
-		foreach(string sFont in Font.Names)
-		{     
-			styles.Append(sFont + ",");
-		}
+		styles.Append(string.Join(",", Font.Names));
 		styles.Append(";font-size:" + Font.Size + ";" + (Font.Bold == true ? "font-weight:bold;" : " "));
 		styles.Append("color:" + System.Drawing.ColorTranslator.ToHtml(ForeColor) + 
 			";background-color:" + System.Drawing.ColorTranslator.ToHtml(BackColor) + ";");

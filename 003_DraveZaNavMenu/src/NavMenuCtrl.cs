@@ -967,10 +967,7 @@ namespace DraveZa.NavMenu
             sbHtml.Append("font-family:");
 
             // Parse Font.Names in case there are multiple choices
-            foreach( String s in this.Font.Names) 
-            {
-                sbHtml.Append(s + ",");
-            }
+            sbHtml.Append(String.Join(",", this.Font.Names));
 
             sbHtml.Append(
                 "; font-size:" + this.Font.Size + ";" +
@@ -1007,9 +1004,7 @@ namespace DraveZa.NavMenu
                 this.ClientID + " a.MenuItemVert:hover {");
             sbHtml.Append("background-color:" + ColorTranslator.ToHtml(this.HiLiteBackColor) + 
                 "; color:" + ColorTranslator.ToHtml(this.HiLiteText) + "; ");
-            // Writes the CursorType enum name rather than going through CursorTranslator, so the
-            // emitted CSS is correct only where the enum names match CSS keywords.
-            sbHtml.Append("cursor: " + this.Cursor + "; ");
+            sbHtml.Append("cursor: " + new CursorTranslator().ToHtml(this.Cursor) + "; ");
 
             if (this.HiLiteBorder) 
             {
