@@ -40,7 +40,7 @@ public class LicenceTests
     [Fact]
     public void Installer_WritesBothTrialLicences_ThatGrantSixtyDays_AndKeepsAnExistingOne()
     {
-        string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Site A");
         string menuLic = Path.Combine(dir, "licenses/NavMenuCtrl/2.0.1002.0/DraveZa.NavMenu.NavMenuCtrl.lic");
         string barLic = Path.Combine(dir, "licenses/NavBarCtrl/2.0.1002.0/DraveZa.NavBar.NavBarCtrl.lic");
 

@@ -1,8 +1,9 @@
 // Stand-in for the .NET Framework's InstallUtil host, which Mono's installutil.exe does not replace:
 // it passes no /Key=Value parameters and sets no Context. Use: InstallUtil /Key=Value ... ASSEMBLY
-// It creates each Installer marked [RunInstaller(true)] in ASSEMBLY, sets its Context from the
-// parameters (the leading / or - taken off each key, which Mono's InstallContext would keep), and
-// calls Install and then Commit with one state dictionary.
+// It creates each Installer marked [RunInstaller(true)] in ASSEMBLY, sets each parameter into its
+// Context as given (key before the first '=', value after it with its case kept: Mono's InstallContext
+// parsing lower-cases the whole argument, value too), and calls Install and then Commit with one
+// state dictionary.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,7 +34,12 @@ static class Program
                     continue;
 
                 Installer installer = (Installer) Activator.CreateInstance(type);
-                installer.Context = new InstallContext(null, parameters.ToArray());
+                installer.Context = new InstallContext();
+                foreach (string parameter in parameters)
+                {
+                    int iEquals = parameter.IndexOf('=');
+                    installer.Context.Parameters[iEquals < 0 ? parameter : parameter.Substring(0, iEquals)] = iEquals < 0 ? "" : parameter.Substring(iEquals + 1);
+                }
                 IDictionary state = new Hashtable();
                 installer.Install(state);
                 installer.Commit(state);
