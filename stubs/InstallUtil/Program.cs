@@ -37,8 +37,8 @@ static class Program
                 installer.Context = new InstallContext();
                 foreach (string parameter in parameters)
                 {
-                    int iEquals = parameter.IndexOf('=');
-                    installer.Context.Parameters[iEquals < 0 ? parameter : parameter.Substring(0, iEquals)] = iEquals < 0 ? "" : parameter.Substring(iEquals + 1);
+                    string[] pair = parameter.Split(new char[] { '=' }, 2);
+                    installer.Context.Parameters[pair[0]] = pair.Length > 1 ? pair[1] : "";
                 }
                 IDictionary state = new Hashtable();
                 installer.Install(state);
