@@ -523,9 +523,10 @@ public class NavBarCtrl : WebControl, IPostBackEventHandler
 			return;
 		}
 
-		// Redirects to the action mapped to the argument's item name; an unknown name gives a null
-		// URL.
-		Page.Response.Redirect(m_mapActions[eventArgument]); 
+		// Redirects to the action mapped to the argument's item name; an unknown name, such as one
+		// from a page rendered before the XML changed, is ignored.
+		if (m_mapActions[eventArgument] != null)
+			Page.Response.Redirect(m_mapActions[eventArgument]); 
 	} 
 	#endregion
 }

@@ -520,6 +520,7 @@ namespace DraveZa.NavMenu
 
                         int iTextSize = (int)size.Width;
                         int iArrowSize = (int)graphics.MeasureString("4",fontTmp).Width;
+                        fontTmp.Dispose();
 
                         // Determine spacing
                         int iTmp;
@@ -563,6 +564,8 @@ namespace DraveZa.NavMenu
 
                 // Dispose of temp drawing surface
                 graphics.Dispose();
+                bmpTemp.Dispose();
+                fontTemp.Dispose();
             }
         }
 
@@ -689,6 +692,12 @@ namespace DraveZa.NavMenu
                         // orientation.
                         if (!this.HasLines) 
                         {
+                            // Close div tag if the separator prints first
+                            if (!fPrinted)
+                            {
+                                sbMenuHtml.Append(">");
+                                fPrinted = true;
+                            }
                             sbMenuHtml.Append("<div class=\"separator\">");
                             sbMenuHtml.Append("</div>");
                         }
@@ -1078,9 +1087,11 @@ namespace DraveZa.NavMenu
         /// <param name="eventArgument">args to parse</param>
         public void RaisePostBackEvent(String eventArgument) 
         {
-            // An argument missing from the map yields null data, and the following member access
-            // then throws; ids exist only for items built during this request's OnLoad.
+            // Ids exist only for items built during this request's OnLoad; an argument missing
+            // from the map, such as one from a page rendered before the XML changed, is ignored.
             CommandEventData data = (CommandEventData) this.m_mapActions[eventArgument];
+            if (data == null)
+                return;
 
             if (this.CommandEvent != null) 
             {
