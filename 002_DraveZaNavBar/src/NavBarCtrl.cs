@@ -281,6 +281,7 @@ public class NavBarCtrl : WebControl, IPostBackEventHandler
 			BuildMenu(docSrc.DocumentElement);
 	
 		}
+		base.OnLoad(e);
 	}
 
 	/// <summary>
@@ -383,6 +384,7 @@ public class NavBarCtrl : WebControl, IPostBackEventHandler
 
 	protected override void OnPreRender(EventArgs e)
 	{
+		base.OnPreRender(e);
 	}
 
 	protected override void Render(HtmlTextWriter output)
@@ -833,7 +835,11 @@ public class ControlDesignerBase : ControlDesigner
 		string progID = "!VisualStudio.DTE.8.0:" + System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
 
 		m_dte = GetMSDEVFromGIT(progID) as _DTE;
-		m_sDocPath = m_dte.ActiveDocument.Path;
+		// Without a matching IDE or an active document, the paths stay unknown.
+		if (m_dte == null)
+			return;
+		if (m_dte.ActiveDocument != null)
+			m_sDocPath = m_dte.ActiveDocument.Path;
 		m_sSolution = ((_Solution) m_dte.Solution).FullName;
 	}
 
@@ -845,7 +851,11 @@ public class ControlDesignerBase : ControlDesigner
 		string progID = "!VisualStudio.DTE.8.0:" + System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
 
 		m_dte = GetMSDEVFromGIT(progID) as _DTE;
-		m_sDocPath = m_dte.ActiveDocument.Path;
+		// Without a matching IDE or an active document, the paths stay unknown.
+		if (m_dte == null)
+			return;
+		if (m_dte.ActiveDocument != null)
+			m_sDocPath = m_dte.ActiveDocument.Path;
 		m_sSolution = ((_Solution) m_dte.Solution).FullName;
 	}
 
@@ -878,7 +888,7 @@ public class ControlDesignerBase : ControlDesigner
 				return comObject;
 			}
 		}
-		// Null is returned when no match is found; Initialize then dereferences the result.
+		// Null is returned when no match is found.
 		return null;
 	}
 }
@@ -918,9 +928,13 @@ public class NavBarDesigner : ControlDesignerBase
 			{
 				XmlDocument docSrc = new XmlDocument();
 				docSrc.XmlResolver = null;
-				// At design time XMLSource is joined to the active document's folder, whereas at
-				// run time it is resolved with Server.MapPath.
-				docSrc.Load (m_sDocPath + ctrlButtons.XMLSource);
+				// At design time an application-relative XMLSource ("~/...", as the URL editor
+				// writes it) is mapped by the web application, as Server.MapPath does at run time;
+				// any other is joined to the active document's folder.
+				if (ctrlButtons.XMLSource.StartsWith("~"))
+					docSrc.Load (((IWebApplication) GetService(typeof(IWebApplication))).GetProjectItemFromUrl(ctrlButtons.XMLSource).PhysicalPath);
+				else
+					docSrc.Load (m_sDocPath + ctrlButtons.XMLSource);
 
 				if (docSrc.DocumentElement.HasChildNodes)
 				{

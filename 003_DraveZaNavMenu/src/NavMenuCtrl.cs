@@ -362,6 +362,7 @@ namespace DraveZa.NavMenu
                 xdocMenu.Load(Page.Server.MapPath(m_sSource));
                 BuildMenu(xdocMenu.DocumentElement);
             }
+            base.OnLoad(e);
         }
 
         /// <summary>
@@ -936,6 +937,7 @@ namespace DraveZa.NavMenu
                 + "    }"
                 + "}"
                 + "</script>");
+            base.OnPreRender(e);
         }
 
         /// <summary>
