@@ -891,6 +891,18 @@ public class ControlDesignerBase : ControlDesigner
 		// Null is returned when no match is found.
 		return null;
 	}
+
+	/// <summary>
+	/// The file an XMLSource names at design time: an application-relative one ("~/...", as the
+	/// URL editor writes it) is mapped by the web application, as Server.MapPath does at run time;
+	/// any other is joined to the active document's folder.
+	/// </summary>
+	protected string MapSourcePath(string sSource)
+	{
+		if (sSource.StartsWith("~"))
+			return ((IWebApplication) GetService(typeof(IWebApplication))).GetProjectItemFromUrl(sSource).PhysicalPath;
+		return m_sDocPath + sSource;
+	}
 }
 
 ///<summary>
@@ -928,13 +940,7 @@ public class NavBarDesigner : ControlDesignerBase
 			{
 				XmlDocument docSrc = new XmlDocument();
 				docSrc.XmlResolver = null;
-				// At design time an application-relative XMLSource ("~/...", as the URL editor
-				// writes it) is mapped by the web application, as Server.MapPath does at run time;
-				// any other is joined to the active document's folder.
-				if (ctrlButtons.XMLSource.StartsWith("~"))
-					docSrc.Load (((IWebApplication) GetService(typeof(IWebApplication))).GetProjectItemFromUrl(ctrlButtons.XMLSource).PhysicalPath);
-				else
-					docSrc.Load (m_sDocPath + ctrlButtons.XMLSource);
+				docSrc.Load (MapSourcePath(ctrlButtons.XMLSource));
 
 				if (docSrc.DocumentElement.HasChildNodes)
 				{

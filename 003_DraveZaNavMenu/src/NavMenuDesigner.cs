@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Text;
-using System.Web.UI.Design;
 using System.Xml;
 using DraveZa.NavBar;
 
@@ -28,11 +27,7 @@ namespace DraveZa.NavMenu
             {
                 XmlDocument docSrc = new XmlDocument();
                 docSrc.XmlResolver = null;
-                // "~/..." is application-relative, as in NavBarDesigner
-                if (ctrlMenu.XMLSource.StartsWith("~"))
-                    docSrc.Load(((IWebApplication) GetService(typeof(IWebApplication))).GetProjectItemFromUrl(ctrlMenu.XMLSource).PhysicalPath);
-                else
-                    docSrc.Load(m_sDocPath + ctrlMenu.XMLSource);
+                docSrc.Load(MapSourcePath(ctrlMenu.XMLSource));
 
                 StringBuilder sbHtml = new StringBuilder();
                 sbHtml.Append("<div style=\"font-family:" + ctrlMenu.Font.Name +
