@@ -514,26 +514,26 @@ namespace DraveZa.NavMenu
                     if (item.fVertical)
                     {
                         // get width of container
-                        Font fontTmp = new Font("Webdings",9.0f);                    
-                        // Measures with the menu font fontTemp; fontTmp (Webdings) is used only to
+                        Font fontArrow = new Font("Webdings",9.0f);                    
+                        // Measures with the menu font fontTemp; fontArrow (Webdings) is used only to
                         // measure the arrow glyph.
                         SizeF size = graphics.MeasureString(item.sName, fontTemp);
 
                         int iTextSize = (int)size.Width;
-                        int iArrowSize = (int)graphics.MeasureString("4",fontTmp).Width;
-                        fontTmp.Dispose();
+                        int iArrowSize = (int)graphics.MeasureString("4",fontArrow).Width;
+                        fontArrow.Dispose();
 
                         // Determine spacing
-                        int iTmp;
+                        int iSpacing;
                         // The 28 px allowance matches the "+28" container width in Render, so
                         // change both together.
                         if (item.fHasMenu)
-                            iTmp = 28 - iArrowSize;
+                            iSpacing = 28 - iArrowSize;
                         else
-                            iTmp = 28;
+                            iSpacing = 28;
 
                         sbMenuHtml.Append("<span style=\"padding-right:");
-                        sbMenuHtml.Append(((this.m_iMaxWidth + iTmp) - iTextSize) + "px;\">");
+                        sbMenuHtml.Append(((this.m_iMaxWidth + iSpacing) - iTextSize) + "px;\">");
                     }
                     sbMenuHtml.Append(item.sName);
                     
@@ -574,7 +574,7 @@ namespace DraveZa.NavMenu
         /// Parses the specified xml menu definition and generates a drawable menu.
         /// </summary>
         /// <param name="node">xml node to parse</param>
-        /// <param name="fRoot">true if this is the root node of the validation, false otherwise</param>
+        /// <param name="fRoot">true for the submenu of a top-level item, false for a nested one</param>
         private void BuildSubMenu(XmlNode node, bool fRoot, String sID) 
         {
             StringBuilder sbMenuHtml = new StringBuilder ();
@@ -593,7 +593,7 @@ namespace DraveZa.NavMenu
                 {
                     if (childNode.Name == "item") 
                     {
-                        // Check for validation node and get elements
+                        // Only items with child nodes are built
                         if (childNode.HasChildNodes) 
                         {
                             // Get children
@@ -752,7 +752,7 @@ namespace DraveZa.NavMenu
                 + "}"
                 + "function containsClass(elem,name)"
                 + "{"
-                + "    var i, list;"
+                + "    var i, classlist;"
                 + "    classlist = elem.className.split(\" \");"
                 + "    for (i = 0; i < classlist.length; i++)"
                 + "    {"
@@ -1059,10 +1059,6 @@ namespace DraveZa.NavMenu
             {
                 sbHtml.Append("font:9pt webdings; line-height:2.5ex;");
             }
-            else 
-            {
-                sbHtml.Append("");
-            }
             sbHtml.Append("}");
 
             sbHtml.Append("--></style> ");
@@ -1076,8 +1072,6 @@ namespace DraveZa.NavMenu
             }
 
             output.Write("</div>");
-
-            return;
         }
         #endregion
 
