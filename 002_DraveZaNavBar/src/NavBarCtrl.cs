@@ -840,7 +840,7 @@ public class ControlDesignerBase : ControlDesigner
 			return;
 		if (m_dte.ActiveDocument != null)
 			m_sDocPath = m_dte.ActiveDocument.Path;
-		m_sSolution = ((_Solution) m_dte.Solution).FullName;
+		m_sSolution = m_dte.Solution.FullName;
 	}
 
 	public override void InitializeNewComponent(System.Collections.IDictionary defaultValues)
@@ -856,7 +856,7 @@ public class ControlDesignerBase : ControlDesigner
 			return;
 		if (m_dte.ActiveDocument != null)
 			m_sDocPath = m_dte.ActiveDocument.Path;
-		m_sSolution = ((_Solution) m_dte.Solution).FullName;
+		m_sSolution = m_dte.Solution.FullName;
 	}
 
 	public object GetMSDEVFromGIT(string strProgID)
@@ -933,8 +933,6 @@ public class NavBarDesigner : ControlDesignerBase
 		if ((ctrlButtons.XMLSource != null) && ctrlButtons.XMLSource != "")
 		{
 			StringBuilder sbHtml = new StringBuilder();
-			StringWriter sw = new StringWriter();
-			HtmlTextWriter output = new HtmlTextWriter(sw);
 			
 			try
 			{
