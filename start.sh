@@ -20,8 +20,8 @@ for app in "$@"; do
 done
 for dir in $DIRS; do
     mkdir -p "$dir/bin"
-    cp 003_DraveZaNavMenu/bin/Debug/net48/*.dll "$dir/bin/"
-    mono stubs/InstallUtil/bin/Debug/net48/InstallUtil.exe /Path="$ROOT/$dir" 001_DraveZa/bin/Debug/net48/DraveZa.dll
+    cp DraveZa.NavMenu/bin/Debug/net48/*.dll "$dir/bin/"
+    mono stubs/InstallUtil/bin/Debug/net48/InstallUtil.exe /Path="$ROOT/$dir" DraveZa/bin/Debug/net48/DraveZa.dll
 done
 
 RUN=$(mktemp -d)
