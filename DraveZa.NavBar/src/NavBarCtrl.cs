@@ -527,8 +527,9 @@ public class NavBarCtrl : WebControl, IPostBackEventHandler
 
 		// Redirects to the action mapped to the argument's item name; an unknown name, such as one
 		// from a page rendered before the XML changed, is ignored.
-		if (m_mapActions[eventArgument] != null)
-			Page.Response.Redirect(m_mapActions[eventArgument]); 
+		string sAction = m_mapActions[eventArgument];
+		if (sAction != null)
+			Page.Response.Redirect(sAction); 
 	} 
 	#endregion
 }
